@@ -159,6 +159,8 @@ namespace TorteBex.Day_End
 
                 mCol = 1;
 
+                printOpeningBalance();
+
                 // Sections print top to bottom in this order, each continuing from the current
                 // mRow.
                 printSection(DepartmentSection.Accommodation);
@@ -328,10 +330,10 @@ namespace TorteBex.Day_End
             mExcelView.setRangeRowColor(mRow, mCol, mLastCol, Color.FromArgb(205, 205, 205));
             mExcelView.setRowFontBold(mRow);
             mExcelView.setCellValue(mRow, mCol, $"Balance {pSectionEnum}");
-            // DR values are negative, so subtracting them adds their size. With CR 1000 and DR
-            // -300 the balance is 1300. A positive balance is shown under CR, and zero or negative
+            // DR values are negative, so adding them nets the balance. With CR 1000 and DR -300
+            // the balance is 700. A positive balance is shown under CR, and zero or negative
             // under DR.
-            var balance = (revCredit + payCredit) - (revDebit + payDebit);
+            var balance = (revCredit + payCredit) + (revDebit + payDebit);
             mExcelView.setCellValue(mRow, balance > 0 ? mCRCol : mDRCol, balance);
 
             mRow++;
