@@ -45,12 +45,14 @@ INSERT INTO SdTransactions (TransactionID, SalesReconID, ProductID, ReservationI
 
             var room = report.Rows.First(r => r[1] == "Double Room");
             Assert.Equal(new[] { "Room 12", "201" }, room.Skip(2).Take(2));
-            Assert.Equal(new[] { "1,000.00", "150.00", "1,150.00", "15.0 %", "", "1150" }, room.Skip(7));
-            Assert.Equal("Rooms", report.Rows[report.Rows.IndexOf(room) - 1][1]);
+            Assert.Equal(new[] { "1,000.00", "150.00", "1,150.00", "15.0 %", "", "1,150.00" }, room.Skip(7));
+            var rooms = report.Rows[report.Rows.IndexOf(room) - 1];
+            Assert.Equal("Rooms", rooms[1]);
+            Assert.Equal(new[] { "0.00", "1,150.00" }, rooms.Skip(11));
             Assert.False(lists(report, "Retired suite"));
 
             var payment = report.Rows.First(r => r.Length > 2 && r[2] == "Card payment");
-            Assert.Equal(new[] { "-300", "" }, payment.Skip(11));
+            Assert.Equal(new[] { "-300.00", "" }, payment.Skip(11));
             Assert.Contains(report.Rows, r => r[0] == "POS sales Posted to Accommodation");
 
             Assert.Equal(new[] { "0.00", "1,265.00" }, rowOf(report, "Total Accommodation").Skip(11));
@@ -63,6 +65,45 @@ INSERT INTO SdTransactions (TransactionID, SalesReconID, ProductID, ReservationI
             Assert.Equal(new[] { "0.00", "115.00" }, rowOf(report, "Total Sales - Bar").Skip(11));
             Assert.Equal(new[] { "-115.00", "115.00" }, rowOf(report, "Balance POS - Bar").Skip(11));
             Assert.True(File.Exists("Manage by Department.xlsx"));
+        }
+
+        [Fact]
+        public void DayEndSignsReversalsOnce()
+        {
+            TestDatabase.Execute(@"
+INSERT INTO SdReservations (ReservationID) VALUES (204);
+INSERT INTO SdTransactions (TransactionID, SalesReconID, Reversed_SalesReconID, ProductID, ReservationID, Comments, Amount, Tax1, Tax1Perc)
+    VALUES (1301, 10, 12, 2, 204, 'Reversed here', 575, 75, 15);
+INSERT INTO SdTransactions (TransactionID, SalesReconID, Reversed_SalesReconID, ProductID, ReservationID, Comments, Amount, Tax1, Tax1Perc)
+    VALUES (1302, 12, 13, 2, 204, 'Reversed later', 230, 30, 15);");
+
+            var report = new ManagementByDepartmentNew(12, DateTime.MinValue, DateTime.MinValue, false).GetViewer();
+
+            Assert.Equal(new[] { "-500.00", "-75.00", "-575.00" }, report.Rows.First(r => r[2] == "Reversed here").Skip(7).Take(3));
+            Assert.Equal(new[] { "", "230.00" }, report.Rows.First(r => r[2] == "Reversed later").Skip(11));
+            Assert.Equal(new[] { "-575.00", "230.00" }, rowOf(report, "Total Accommodation").Skip(11));
+        }
+
+        [Fact]
+        public void DayEndListsGeneralExpensesAndConsumedItemsOnce()
+        {
+            TestDatabase.Execute(@"
+INSERT INTO SdReservations (ReservationID) VALUES (205);
+INSERT INTO SdTransactions (TransactionID, SalesReconID, ExpenseTypeID, ReservationID, Comments, Amount, Tax1)
+    VALUES (1401, 14, 2, 205, 'Food cost', -40, 0);
+INSERT INTO SdTransactions (TransactionID, SalesReconID, ExpenseTypeID, ReservationID, Comments, Amount, Tax1)
+    VALUES (1402, 14, 26, 205, 'Tip', -20, 0);
+INSERT INTO SdTransactions (TransactionID, SalesReconID, ProductID, ReservationID, PosTabID, ConsumedIndicator, Comments, Amount, Tax1, Tax1Perc)
+    VALUES (1403, 14, 4, 205, 9, 1, 'Consumed wine', 115, 15, 15);");
+
+            var report = new ManagementByDepartmentNew(14, DateTime.MinValue, DateTime.MinValue, false).GetViewer();
+
+            Assert.Contains(report.Rows, r => r[0] == "Expenses");
+            foreach (var comment in new[] { "Food cost", "Tip", "Consumed wine" })
+            {
+                Assert.Single(report.Rows, r => r.Length > 2 && r[2] == comment);
+            }
+            Assert.Equal(new[] { "", "55.00" }, rowOf(report, "Balance Accommodation").Skip(11));
         }
 
         [Fact]

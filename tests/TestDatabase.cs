@@ -32,6 +32,8 @@ INSERT INTO GarletorProducts VALUES (2, 'Double Room', 'Per night', 10);
 INSERT INTO GarletorProducts VALUES (3, 'Suite', 'Retired suite', 11);
 INSERT INTO GarletorProducts VALUES (4, 'Wine', 'Bottle', 30);
 INSERT INTO SdPaymentTypes VALUES (1, 'Card', 'Credit card', 1);
+INSERT INTO SdExpenseTypes VALUES (2, 'Food', 'Food cost', 0, 1);
+INSERT INTO SdExpenseTypes VALUES (26, 'Gratuities', 'Tips', 0, 1);
 INSERT INTO SdTerminals VALUES ('T3', 'Bar', 1);
 INSERT INTO SdTerminals VALUES ('T1', 'Terminal 1', 1);
 INSERT INTO SdTerminals VALUES ('T4', 'Pool Bar', 0);");

@@ -757,14 +757,13 @@ namespace TorteBex.Day_End
                     case DepartmentSection.Conference:
                         {
                             var conference = pSection == DepartmentSection.Conference;
-                            // The ConsumedIndicator test sits inside the CategoryID branch only.
-                            // Rows matched through the product's own type are not filtered on
-                            // consumption.
+                            // Consumed items are left out whichever way the type matches;
+                            // printSwoppedInPOS lists them.
                             query = $" AND SdTransactions.ReservationID IN (SELECT R.ReservationID FROM SdReservations R WHERE R.IsConference={DatabaseHandler.SQLBoolean(conference)}) AND SdTransactions.ReservationID IS NOT NULL AND SdTransactions.PosTabID IS NOT NULL" +
                                         $" AND SdTransactions.ProductID<>{Dbkey.PROD_CNL_FEE}" +
                                         $" AND (((SdTransactions.CategoryID IS NULL) AND (GarletorProducts.ProductTypeID = {productType.ProductTypeID}))" +
-                                        $" OR ((SdTransactions.CategoryID IS NOT NULL) AND (SdTransactions.CategoryID = {productType.ProductTypeID})" +
-                                        $" AND ConsumedIndicator = {DatabaseHandler.SQLBoolean(false)}))";
+                                        $" OR ((SdTransactions.CategoryID IS NOT NULL) AND (SdTransactions.CategoryID = {productType.ProductTypeID})))" +
+                                        $" AND ConsumedIndicator = {DatabaseHandler.SQLBoolean(false)}";
                             break;
                         }
                     case DepartmentSection.Debtors:
@@ -772,8 +771,8 @@ namespace TorteBex.Day_End
                             query = $" AND SdTransactions.AccountID IS NOT NULL AND SdTransactions.ReservationID IS NULL AND SdTransactions.PosTabID IS NOT NULL" +
                                         $" AND SdTransactions.ProductID<>{Dbkey.PROD_CNL_FEE}" +
                                         $" AND (((SdTransactions.CategoryID IS NULL) AND (GarletorProducts.ProductTypeID = {productType.ProductTypeID}))" +
-                                        $" OR ((SdTransactions.CategoryID IS NOT NULL) AND (SdTransactions.CategoryID = {productType.ProductTypeID})" +
-                                        $" AND ConsumedIndicator = {DatabaseHandler.SQLBoolean(false)}))";
+                                        $" OR ((SdTransactions.CategoryID IS NOT NULL) AND (SdTransactions.CategoryID = {productType.ProductTypeID})))" +
+                                        $" AND ConsumedIndicator = {DatabaseHandler.SQLBoolean(false)}";
                             break;
                         }
                 }
@@ -959,9 +958,8 @@ namespace TorteBex.Day_End
                     continue;
                 }
 
-                // When a single type is requested the filter uses pExpenseTypeID. In the -1 group
-                // case the SQL filter is built from pExpenseTypeID, not from the current
-                // expenseType, so it compares against -1.
+                // When a single type is requested only that type passes. The SQL filter is built
+                // from the current expenseType, so the -1 group lists each of its types.
                 if (pExpenseTypeID > 0)
                 {
                     if (expenseType.ExpenseTypeID != pExpenseTypeID)
@@ -971,9 +969,7 @@ namespace TorteBex.Day_End
                 }
                 else
                 {
-                    if (expenseType.ExpenseTypeID != Dbkey.EXP_GRA &&
-                        expenseType.ExpenseTypeID != Dbkey.EXP_COM &&
-                        expenseType.ExpenseTypeID != Dbkey.EXP_DIRECTCOST &&
+                    if (expenseType.ExpenseTypeID != Dbkey.EXP_DIRECTCOST &&
                         expenseType.ExpenseTypeID != Dbkey.EXP_FOOD &&
                         expenseType.ExpenseTypeID != Dbkey.EXP_ADMIN &&
                         expenseType.ExpenseTypeID != Dbkey.EXP_GS)
@@ -994,14 +990,14 @@ namespace TorteBex.Day_End
                                 query = " AND SdTransactions.ReservationID IN " +
                                         $"(SELECT R.ReservationID FROM SdReservations R WHERE R.IsConference={DatabaseHandler.SQLBoolean(conference)}) " +
                                         " AND SdTransactions.PosTabID IS NOT NULL" +
-                                        $" AND SdTransactions.ExpenseTypeID={pExpenseTypeID}";
+                                        $" AND SdTransactions.ExpenseTypeID={expenseType.ExpenseTypeID}";
                             }
                             else
                             {
                                 query = " AND SdTransactions.ReservationID IN " +
                                         $"(SELECT R.ReservationID FROM SdReservations R WHERE R.IsConference={DatabaseHandler.SQLBoolean(conference)}) " +
                                         " AND SdTransactions.PosTabID IS NULL" +
-                                        $" AND SdTransactions.ExpenseTypeID={pExpenseTypeID}";
+                                        $" AND SdTransactions.ExpenseTypeID={expenseType.ExpenseTypeID}";
                             }
 
                             break;
@@ -1011,12 +1007,12 @@ namespace TorteBex.Day_End
                             if (pPostedTo)
                             {
                                 query = " AND SdTransactions.AccountID IS NOT NULL AND SdTransactions.ReservationID IS NULL AND SdTransactions.PosTabID IS NOT NULL" +
-                                        $" AND SdTransactions.ExpenseTypeID={pExpenseTypeID}";
+                                        $" AND SdTransactions.ExpenseTypeID={expenseType.ExpenseTypeID}";
                             }
                             else
                             {
                                 query = " AND SdTransactions.AccountID IS NOT NULL AND SdTransactions.ReservationID IS NULL AND SdTransactions.PosTabID IS NULL" +
-                                        $" AND SdTransactions.ExpenseTypeID={pExpenseTypeID}";
+                                        $" AND SdTransactions.ExpenseTypeID={expenseType.ExpenseTypeID}";
                             }
                             break;
                         }
@@ -1025,7 +1021,7 @@ namespace TorteBex.Day_End
                             if (pPostedTo)
                             {
                                 query = " AND SdTransactions.PosTabID IS NOT NULL AND (SdTransactions.ReservationID IS NOT NULL OR SdTransactions.AccountID IS NOT NULL)" +
-                                        $" AND SdTransactions.ExpenseTypeID={pExpenseTypeID}" +
+                                        $" AND SdTransactions.ExpenseTypeID={expenseType.ExpenseTypeID}" +
                                         " AND POSTerminalIDs=" + Utils.SQLString(pPosTerminalTermNo);
                             }
                             else
@@ -1033,7 +1029,7 @@ namespace TorteBex.Day_End
                                 // Walk-in POS expenses: the tab is linked to neither a reservation
                                 // nor an account.
                                 query = " AND SdTransactions.PosTabID IS NOT NULL AND (SdTransactions.ReservationID IS NULL AND SdTransactions.AccountID IS NULL)" +
-                                        $" AND SdTransactions.ExpenseTypeID={pExpenseTypeID}" +
+                                        $" AND SdTransactions.ExpenseTypeID={expenseType.ExpenseTypeID}" +
                                         " AND POSTerminalIDs=" + Utils.SQLString(pPosTerminalTermNo);
                             }
 
@@ -1339,7 +1335,8 @@ namespace TorteBex.Day_End
                                 mCol = 2;
 
                                 // Any row carrying a Reversed_SalesReconID is treated as a
-                                // reversal. It is shown in red and its sign is flipped below.
+                                // reversal and shown in red. Its sign is flipped below only in
+                                // date-range mode; in day-end mode the query has already signed it.
                                 var reversal = data.SQLGetId(rdr, 0) > 0;
 
                                 if (reversal)
@@ -1363,10 +1360,10 @@ namespace TorteBex.Day_End
                                 // tax gives 100.00 excl.
                                 total = taxIncl - taxAmount;
 
-                                // Both an inverted block and a reversal flip the sign. A row that
-                                // is both is flipped only once, because the two conditions are
-                                // combined with OR rather than applied separately.
-                                if (pInvertAmounts || reversal)
+                                // An inverted block flips the sign, and so does a reversal outside
+                                // day-end mode. A row that is both is flipped only once, because
+                                // the two conditions are combined with OR.
+                                if (pInvertAmounts || (reversal && pReconID <= 0))
                                 {
                                     taxIncl = -taxIncl;
                                     taxAmount = -taxAmount;
@@ -1385,17 +1382,16 @@ namespace TorteBex.Day_End
                                 if (taxIncl < 0)
                                 {
                                     mTotalDR += taxIncl;
-                                    // DR and CR cells are written as strings, unlike the numeric
-                                    // amount columns. This can affect the SUM formulas on the
-                                    // sub-header.
-                                    mExcelView.setCellValue(mRow, mCol++, taxIncl.ToString());
+                                    // DR and CR cells are numbers, like the amount columns, so the
+                                    // SUM formulas on the sub-header add them.
+                                    mExcelView.setCellValue(mRow, mCol++, taxIncl);
                                     mExcelView.setCellValue(mRow, mCol++, "");
                                 }
                                 else
                                 {
                                     mTotalCR += taxIncl;
                                     mExcelView.setCellValue(mRow, mCol++, "");
-                                    mExcelView.setCellValue(mRow, mCol++, taxIncl.ToString());
+                                    mExcelView.setCellValue(mRow, mCol++, taxIncl);
                                 }
 
                                 mRow++;

@@ -11,7 +11,5 @@ namespace GarletorUtils
         public const int EXP_FOOD = 2;
         public const int EXP_ADMIN = 3;
         public const int EXP_GS = 4;
-        public const int EXP_COM = 6;
-        public const int EXP_GRA = 26;
     }
 }
