@@ -26,14 +26,18 @@ INSERT INTO SdActivityLog VALUES (5, 'carl', '2026-05-03 07:00:00', 301, 3, 'Pay
             return pReport.Rows.Where(r => r.Length > 4 && r[4] != "" && r[0] != "Username").Select(r => r[4]).ToArray();
         }
 
+        private static string[] headings(Report pReport)
+        {
+            return pReport.Rows.Where(r => r[1] == "").Select(r => r[0]).Where(s => s != "").ToArray();
+        }
+
         [Fact]
         public void ListsActivitiesUnderTheirCategoriesInListOrderWithinTheDates()
         {
             var report = new EmployeeActivityLog().EmployeeActivityLogReport(mStart, mEnd, "", true, 0);
 
             Assert.Equal(new[] { "Username", "Activity Date", "Reference", "Category", "Description" }, report.Rows[0]);
-            var headings = report.Rows.Where(r => r[1] == "").Select(r => r[0]).Where(s => s != "").ToArray();
-            Assert.Equal(new[] { "Contact", "POS", "Reservation", "System", "Transaction", "Conference", "Stock", "Invoice", "Rates", "Account", "Reviews" }, headings);
+            Assert.Equal(new[] { "Contact", "POS", "Reservation", "System", "Transaction", "Conference", "Stock", "Invoice", "Rates", "Account", "Reviews" }, headings(report));
 
             var rows = report.Rows.Select(r => string.Join("|", r)).ToList();
             Assert.True(rows.IndexOf("POS||||") < rows.IndexOf("ben|02/05/2026 23:30:00|302|POS|Tab for 302"));
@@ -43,6 +47,10 @@ INSERT INTO SdActivityLog VALUES (5, 'carl', '2026-05-03 07:00:00', 301, 3, 'Pay
 
             var undated = new EmployeeActivityLog().EmployeeActivityLogReport(mStart, mEnd, "", false, 0);
             Assert.Contains("Payment after the range", descriptions(undated));
+
+            var pos = new EmployeeActivityLog().EmployeeActivityLogReport(mStart, mEnd, "", true, 6);
+            Assert.Equal(new[] { "POS" }, headings(pos));
+            Assert.Equal(new[] { "Tab for 302" }, descriptions(pos));
         }
 
         [Fact]

@@ -12,6 +12,7 @@ namespace TorteBex.SystemReports
         private ClosedXML mExcelView;
         private int mCol;
         private int mRow;
+        private int mSelectedCategory;
 
         public Report EmployeeActivityLogReport(DateTime pStartDate, DateTime pEndDate, string pResID, bool pIncludeDates, int pSelectedCategory)
         {
@@ -23,6 +24,7 @@ namespace TorteBex.SystemReports
 
             mExcelView = new ClosedXML("Employee Activity Log");
             mCol = 1; mRow = 1;
+            mSelectedCategory = pSelectedCategory;
 
             // -1 is passed to GetActivities when no reservation is given or the text is not a
             // whole number, so "abc" or "12.5" falls back to -1 instead of failing the report.
@@ -73,9 +75,16 @@ namespace TorteBex.SystemReports
 
             foreach (var category in categories)
             {
+                // A selected category above zero lists that category alone; zero or less lists
+                // them all.
+                if (mSelectedCategory > 0 && category.ID != mSelectedCategory)
+                {
+                    continue;
+                }
+
                 // Two increments leave one blank row before each category heading; because
                 // headings are written even when no activity matches, an empty range still yields
-                // eleven headings under the header row.
+                // eleven headings (or the selected one) under the header row.
                 mRow++;
                 mRow++;
                 mExcelView.setRowFontBold(mRow);
